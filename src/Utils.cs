@@ -20,7 +20,7 @@ namespace WebTestUtils
         {
             sourcePath = FilePath;
             tempPath = FilePath + ".wtu";
-            workingPath = tempPath.Substring(0, tempPath.LastIndexOf('\\') + 1) + "t_" + tempPath.Substring(tempPath.LastIndexOf('\\') + 1);
+            workingPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(tempPath), "t_" + System.IO.Path.GetFileName(tempPath));
             rewrite = Rewrite;
 
             try

@@ -85,5 +85,28 @@ namespace WebTestUtils.Tests
                 Assert.Equal("WebTestUtils\nVersion 1.0.0", Shown);
             }
         }
+
+        [Fact]
+        public void RepairTestTicksEveryEnabledOperation()
+        {
+            object[] Args = GetConfiguration();
+            Args[3] = new RequestPlugIn[0];
+            using (frmMain Form = ShowWindow(Args))
+            {
+                Find<TextBox>(Form, "txtThinkTime").Text = "";
+                Find<TextBox>(Form, "txtTimeOut").Text = "";
+                Find<Button>(Form, "cmdDefault").PerformClick();
+
+                foreach (string Name in new[] { "chkThinkTime", "chkTimeOut", "chkRequestNumbering", "chkTestNumber",
+                    "chkRegValidationRule", "chkRegExtractionRule", "chkRegWebPlugin", "chkRewrite" })
+                {
+                    Assert.True(Find<CheckBox>(Form, Name).Checked, Name);
+                }
+                Assert.False(Find<CheckBox>(Form, "chkRegRequestPlugin").Checked);
+                Assert.Equal("1", Find<TextBox>(Form, "txtThinkTime").Text);
+                Assert.Equal("0", Find<TextBox>(Form, "txtTimeOut").Text);
+                Assert.True(Find<TextBox>(Form, "txtTestNumber").Focused);
+            }
+        }
     }
 }

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using WebTestUtils.DA;
+using Xunit;
+
+namespace WebTestUtils.Tests
+{
+    // The window's operations through Utils, on a copy of Shop.webtest in a temp folder
+    public class OperationsTests : IDisposable
+    {
+        private string folder;
+        private string source;
+        private Parser Parser { get { return Parser.Instance; } }
+
+        public OperationsTests()
+        {
+            // the parser set from the shipped configuration, as the window sets it from its combo boxes
+            object[] Args = WindowTests.GetConfiguration();
+            Parser.SetValidationObject(((Validator[])Args[0])[0]);
+            Parser.SetExtractionObject(((Extractor[])Args[1])[0]);
+            Parser.SetWebtestPlugin(((WebTestPlugIn[])Args[2])[0]);
+            Parser.SetRequestPlugin(((RequestPlugIn[])Args[3])[0]);
+
+            folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            source = Path.Combine(folder, "Shop.webtest");
+            File.Copy("Shop.webtest", source);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        // runs an operation as frmMain.ProcessFiles does: the operation, clean up, close
+        private string[] Run(bool Rewrite, Action<Utils> Operation)
+        {
+            Utils Util = new Utils(source, Rewrite);
+            Operation(Util);
+            Util.CleanUpFile();
+            Util.Close();
+            return File.ReadAllLines(Rewrite ? source : source + ".wtu");
+        }
+
+        private static string[] Requests(string[] Lines)
+        {
+            return Lines.Where(Line => Line.Contains("<Request ")).ToArray();
+        }
+
+        [Fact]
+        public void ChangeThinkTimesWritesCopyAndLeavesSource()
+        {
+            string[] Lines = Run(false, Util => Util.ChangeThinkTimes(9));
+
+            Assert.Equal(3, Requests(Lines).Count(Line => Line.Contains("ThinkTime=\"9\"")));
+            Assert.Equal(File.ReadAllText("Shop.webtest"), File.ReadAllText(source));
+            Assert.DoesNotContain("", Lines);
+        }
+
+        [Fact]
+        public void ChangeTimeoutOnEveryRequest()
+        {
+            string[] Lines = Run(false, Util => Util.ChangeTimeout(20));
+
+            Assert.Equal(3, Requests(Lines).Count(Line => Line.Contains("Timeout=\"20\" Encoding")));
+        }
+
+        [Fact]
+        public void RewriteLeavesNoWorkingFiles()
+        {
+            string[] Lines = Run(true, Util => Util.ChangeThinkTimes(9));
+
+            Assert.Equal(3, Requests(Lines).Count(Line => Line.Contains("ThinkTime=\"9\"")));
+            Assert.Equal(new[] { source }, Directory.GetFiles(folder));
+        }
+
+        [Fact]
+        public void AddTitleValidatorInEachBranch()
+        {
+            string[] Lines = Run(false, Util => Util.AddTitleValidator());
+            string Code = Parser.TITLE_VALIDATOR;
+
+            // new block before </Request>
+            Assert.Equal("      <ValidationRules>", Lines[4]);
+            Assert.Equal("        " + Code + "</ValidationRules>", Lines[5]);
+            Assert.Equal("    </Request>", Lines[6]);
+            // before the first existing rule
+            Assert.Equal("        " + Code + "<ValidationRule Classname=\"Microsoft.VisualStudio.TestTools.WebTesting.Rules.ValidationRuleFindText\" DisplayName=\"Find Text\" />", Lines[9]);
+            // a request that holds the sign is left as it is
+            Assert.Equal(2, Lines.Count(Line => Line.Contains(Code)));
+            Assert.Equal(24, Lines.Length);
+        }
+
+        [Fact]
+        public void AddErrorExtractorInEachBranch()
+        {
+            string[] Lines = Run(false, Util => Util.AddErrorExtractor());
+            string Code = Parser.ERROR_EXTRACTOR;
+
+            // new block before </Request>
+            Assert.Equal("      <ExtractionRules>", Lines[4]);
+            Assert.Equal("        " + Code + "</ExtractionRules>", Lines[5]);
+            // before the closing rules tag
+            Assert.Equal("      " + Code + "</ExtractionRules>", Lines[12]);
+            // a request that holds the sign is left as it is
+            Assert.Equal(2, Lines.Count(Line => Line.Contains(Code)));
+            Assert.Equal(24, Lines.Length);
+        }
+
+        [Fact]
+        public void RegisterTestPluginOnTestCase()
+        {
+            string[] Lines = Run(false, Util => Util.RegisterTestPlugin());
+
+            Assert.EndsWith("RequestCallbackClass=\"\" TestCaseCallbackClass=\"WebTestPlugIns.TestCasePlugIn, WebTestPlugIns\">", Lines[1]);
+        }
+
+        [Fact]
+        public void RegisterRequestPluginOnTestCase()
+        {
+            string[] Lines = Run(false, Util => Util.RegisterRequestPlugin());
+
+            Assert.EndsWith("RequestCallbackClass=\"WebTestPlugIns.RequestPlugIn, WebTestPlugIns\" TestCaseCallbackClass=\"\">", Lines[1]);
+        }
+    }
+}
