@@ -179,6 +179,7 @@ namespace WebTestUtils.DA
             int lastIndex = result.LastIndexOf("/", findIndex);
             if (lastIndex == -1) result = "/" + result;
             else result = result.Substring(lastIndex);
+            if (lastIndex != -1) Start += lastIndex; // host and folders before the page stay
 
             lastIndex = result.IndexOf("/", result.IndexOf(".aspx"));
             if (lastIndex == -1)

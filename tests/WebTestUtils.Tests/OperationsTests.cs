@@ -76,6 +76,25 @@ namespace WebTestUtils.Tests
         }
 
         [Fact]
+        public void ChangeURLCounterKeepsHost()
+        {
+            string[] Lines = Requests(Run(false, Util => Util.ChangeURLCounter(false, 0)));
+
+            Assert.Contains("Url=\"http://localhost/shop/Default.aspx/T00-00-\"", Lines[0]);
+            Assert.Contains("Url=\"http://localhost/shop/Login.aspx/T03-01-login\"", Lines[1]);
+            Assert.Contains("Url=\"http://localhost/shop/logo.gif\"", Lines[2]);
+        }
+
+        [Fact]
+        public void ChangeURLCounterWithTestNumber()
+        {
+            string[] Lines = Requests(Run(false, Util => Util.ChangeURLCounter(true, 7)));
+
+            Assert.Contains("Url=\"http://localhost/shop/Default.aspx/T07-00-\"", Lines[0]);
+            Assert.Contains("Url=\"http://localhost/shop/Login.aspx/T07-01-login\"", Lines[1]);
+        }
+
+        [Fact]
         public void AddTitleValidatorInEachBranch()
         {
             string[] Lines = Run(false, Util => Util.AddTitleValidator());
