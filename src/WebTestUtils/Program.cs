@@ -20,6 +20,12 @@ namespace WebTestUtils
             // GUI 
             if (GetConfiguration(out Validators, out Extractors, out WebTestPlugins, out RequestPlugins, out Configuration))
             {
+                // arguments: command line instead of the window
+                if (args.Length > 0)
+                {
+                    StartConsole(args);
+                    return;
+                }
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.Run(new frmMain(Validators, Extractors, WebTestPlugins, RequestPlugins, Configuration));
@@ -389,9 +395,9 @@ namespace WebTestUtils
         {
             DirectoryInfo dir;
             string path;
-            if (Pattern.Contains("\\"))
+            if (Pattern.Contains(Path.DirectorySeparatorChar.ToString()))
             {
-                int pos = Pattern.LastIndexOf('\\');
+                int pos = Pattern.LastIndexOf(Path.DirectorySeparatorChar);
                 path = Pattern.Substring(0, pos + 1);
                 Pattern = Pattern.Substring(pos + 1);
                 dir = new DirectoryInfo(path);
@@ -405,7 +411,7 @@ namespace WebTestUtils
             FileInfo[] fis = dir.GetFiles(Pattern);
             foreach (FileInfo fi in fis)
             {
-                Files += fi.Name + ";";
+                Files += path + fi.Name + ";";
             }
             return Files;
         }
