@@ -188,7 +188,7 @@ namespace WebTestUtils.DA
             }
             else
             {
-                int start = result.IndexOfAny(delimiters);
+                int start = result.IndexOfAny(delimiters, lastIndex); // the counter follows the page
                 int stop = result.IndexOfAny(delimiters, start + 1);
 
                 if (start == -1) throw new Exception("URL has wrong format: " + result);

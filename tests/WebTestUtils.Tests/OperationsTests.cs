@@ -95,6 +95,12 @@ namespace WebTestUtils.Tests
         }
 
         [Fact]
+        public void ChangeURLCounterSkipsDelimitersInPageName()
+        {
+            Assert.Equal("<Request Url=\"http://localhost/my_page.aspx/T03-01-x\">", Parser.ChangeURLCounter("<Request Url=\"http://localhost/my_page.aspx/T03-05-x\">", 1, false, 0));
+        }
+
+        [Fact]
         public void AddTitleValidatorInEachBranch()
         {
             string[] Lines = Run(false, Util => Util.AddTitleValidator());
