@@ -15,6 +15,7 @@ namespace WebTestUtils
         private string tempPath = "";
         private string workingPath = "";
         private bool rewrite;
+        private bool failed;
 
         public Utils(string FilePath, bool Rewrite)
         {
@@ -50,6 +51,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("Change think time error");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -73,6 +76,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("Change timeout error");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -96,6 +101,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("Register request plugin error");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -119,6 +126,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("Register test plugin error");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -159,6 +168,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("Add error extractor error");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -199,6 +210,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("Add title validator error");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -233,6 +246,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("Change URL Counter error");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -259,6 +274,8 @@ namespace WebTestUtils
             catch
             {
                 Console.WriteLine("CleanUp error!");
+                failed = true;
+                throw;
             }
             finally
             {
@@ -270,6 +287,13 @@ namespace WebTestUtils
         {
             Writer.Close();
             Reader.Close();
+
+            // a failed operation leaves the temp file as it was
+            if (this.failed)
+            {
+                System.IO.File.Delete(this.workingPath);
+                return;
+            }
             
             try
             {

@@ -101,6 +101,23 @@ namespace WebTestUtils.Tests
         }
 
         [Fact]
+        public void FailedOperationThrowsAndKeepsFiles()
+        {
+            Utils Util = new Utils(source, true);
+            Util.ChangeThinkTimes(9);
+            Parser.REQUEST_CALLBACK_SIGN = "";
+            Assert.Throws<Exception>(() => Util.RegisterRequestPlugin());
+
+            File.WriteAllText(source, File.ReadAllText("Shop.webtest").Replace("Default.aspx", "Default.aspx/abc"));
+            Util = new Utils(source, true);
+            Assert.Throws<Exception>(() => Util.ChangeURLCounter(false, 0));
+
+            // the temp file holds what it held before the failed operation, and no working file is left
+            Assert.Equal(3, Requests(File.ReadAllLines(source + ".wtu")).Length);
+            Assert.Equal(2, Directory.GetFiles(folder).Length);
+        }
+
+        [Fact]
         public void AddTitleValidatorInEachBranch()
         {
             string[] Lines = Run(false, Util => Util.AddTitleValidator());
