@@ -149,8 +149,9 @@ namespace WebTestUtils
                     if (currentLine.Contains("<Request "))
                     {
                         currentRequest = currentLine + "\n";
+                        if (currentLine.TrimEnd().EndsWith("/>")) currentRequest = currentLine.Remove(currentLine.LastIndexOf("/>")).TrimEnd() + ">\n    </Request>\n"; // a request without children closes itself
 
-                        while ((currentLine = Reader.ReadLine()) != null)
+                        while (currentRequest.Contains("</Request>") == false && (currentLine = Reader.ReadLine()) != null)
                         {
                             currentRequest = currentRequest + currentLine + "\n";
                             if (currentLine.Contains("</Request>"))
@@ -191,8 +192,9 @@ namespace WebTestUtils
                     if (currentLine.Contains("<Request "))
                     {
                         currentRequest = currentLine + "\n";
+                        if (currentLine.TrimEnd().EndsWith("/>")) currentRequest = currentLine.Remove(currentLine.LastIndexOf("/>")).TrimEnd() + ">\n    </Request>\n"; // a request without children closes itself
                         
-                        while ((currentLine = Reader.ReadLine()) != null)
+                        while (currentRequest.Contains("</Request>") == false && (currentLine = Reader.ReadLine()) != null)
                         {
                             currentRequest = currentRequest + currentLine + "\n";
                             if (currentLine.Contains("</Request>"))

@@ -118,6 +118,17 @@ namespace WebTestUtils.Tests
         }
 
         [Fact]
+        public void AddRulesToSelfClosingRequest()
+        {
+            File.WriteAllText(source, File.ReadAllText("Shop.webtest").Replace("utf-8\">\n\n    </Request>", "utf-8\" />"));
+            string[] Lines = Run(false, Util => { Util.AddTitleValidator(); Util.AddErrorExtractor(); });
+
+            Assert.Equal("    </Request>", Lines[8]);
+            Assert.Equal(2, Lines.Count(Line => Line.Contains(Parser.TITLE_VALIDATOR)));
+            Assert.Equal(2, Lines.Count(Line => Line.Contains(Parser.ERROR_EXTRACTOR)));
+        }
+
+        [Fact]
         public void AddTitleValidatorInEachBranch()
         {
             string[] Lines = Run(false, Util => Util.AddTitleValidator());
