@@ -48,8 +48,7 @@ namespace WebTestUtils.DA
         }
         public bool CheckTestCase()
         {
-            bool value = reader.ReadToEnd().Contains(Parser.TEST_CASE_START_TAG);
-            return value;
+            return reader.ReadToEnd().Contains(Parser.TEST_CASE_START_TAG);
         }
         public void Close()
         {
